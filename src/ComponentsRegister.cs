@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+namespace DO.Workflows
+{
+    #region ComponentRegistrar
+    public static class ComponentsRegister
+    {
+        /// <summary>
+        /// Filled once on first access to ComponentTypes and then reused.
+        /// </summary>
+        static Dictionary<string, Type> componentTypes;
+
+        static void InitComponents()
+        {
+            componentTypes = new Dictionary<string, Type>();
+            // Component assemblies are searched for from the folder holding the base component's
+            // assembly.
+            string uLoc = typeof(WorkflowComponentBase).Assembly.Location;
+            DirectoryInfo uDI = new DirectoryInfo(Path.GetDirectoryName(uLoc));
+            // walk up to the "assembly" directory
+            while (uDI.Name.ToLower() != "assembly" && uDI.Parent != null) { uDI = uDI.Parent; } 
+            // If no ancestor folder is named "assembly", nothing is scanned and the dictionary
+            // stays empty.
+            if (uDI.Name.ToLower() == "assembly")
+            {
+                FileInfo[] files = uDI.GetFiles("*.dll", SearchOption.AllDirectories);
+                foreach (FileInfo fi in files)
+                {
+                    // Files that cannot load or whose types cannot be listed are passed over so
+                    // one bad file does not stop the scan.
+                    try
+                    {
+                        Assembly asm = Assembly.LoadFile(fi.FullName);
+                        Type[] ctypes = asm.GetTypes();
+                        foreach (Type ctype in ctypes)
+                        {
+                            // Types are keyed by short name; a second type with the same name
+                            // throws inside the try, which also drops the remaining types of that
+                            // assembly.
+                            if (ctype.IsSubclassOf(typeof(WorkflowComponentBase)) && !ctype.IsAbstract)
+                                ComponentTypes.Add(ctype.Name, ctype);
+                        }
+                    }
+                    catch { } // not compatible to load this file as a dll.
+                }
+            }
+        }
+
+        public static Dictionary<string, Type> ComponentTypes
+        {
+            get
+            {
+                if (componentTypes == null)
+                    InitComponents();
+                return componentTypes;
+            }
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,16 @@
+namespace DO.Workflows
+{
+    #region Interface IWorklowShape
+    /// <summary>
+    /// The kind of shape placed in a workflow design.
+    /// </summary>
+    public enum WorkflowActivityType
+    {
+        Trigger,
+        Simple,
+        Composite,
+        Subflow,
+        Exception,
+    }
+    #endregion
+}
