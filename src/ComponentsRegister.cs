@@ -33,7 +33,7 @@ namespace DO.Workflows
                     // one bad file does not stop the scan.
                     try
                     {
-                        Assembly asm = Assembly.LoadFile(fi.FullName);
+                        Assembly asm = Assembly.LoadFrom(fi.FullName);
                         Type[] ctypes = asm.GetTypes();
                         foreach (Type ctype in ctypes)
                         {
