@@ -249,9 +249,9 @@ namespace DO.Workflows
                 string strv = ov.ToString();
 
                 string sv = strv;
-                // The pattern \S+ is greedy. In "${a}${b}" it captures "a}${b" as a single name,
-                // so adjacent placeholders with no whitespace between them are not replaced.
-                Regex regex = new Regex(@"\$\{(\S+)\}");
+                // The lazy pattern \S+? stops at the first closing brace, so "${a}${b}" gives the
+                // two names a and b.
+                Regex regex = new Regex(@"\$\{(\S+?)\}");
                 Match m = regex.Match(strv);
                 bool matched = false;
                 while (m.Success)

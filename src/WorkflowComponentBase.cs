@@ -248,11 +248,9 @@ namespace DO.Workflows
             wcb.Enabled = bool.Parse(xe.Attribute("Enabled").Value);
             wcb.OutputName = xe.Attribute("OutputName").Value;
             wcb.ErrorName = xe.Attribute("ErrorName").Value;
-            // double.Parse uses the current culture, while the XAttribute in Save writes invariant
-            // text. On a machine that uses a comma as the decimal separator, "100.5" will not read
-            // back as the same value.
-            wcb.X = double.Parse(xe.Attribute("X").Value);
-            wcb.Y = double.Parse(xe.Attribute("Y").Value);
+            // Save writes X and Y as invariant text, so they are read back with the invariant culture.
+            wcb.X = double.Parse(xe.Attribute("X").Value, System.Globalization.CultureInfo.InvariantCulture);
+            wcb.Y = double.Parse(xe.Attribute("Y").Value, System.Globalization.CultureInfo.InvariantCulture);
             wcb.Description = xe.Attribute("Description").Value;
             wcb.Dependencies = (List<Guid>)new DependencyConverter().ConvertTo(xe.Attribute("Dependencies").Value, typeof(List<Guid>));
 
