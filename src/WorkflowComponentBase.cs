@@ -248,7 +248,6 @@ namespace DO.Workflows
             wcb.Enabled = bool.Parse(xe.Attribute("Enabled").Value);
             wcb.OutputName = xe.Attribute("OutputName").Value;
             wcb.ErrorName = xe.Attribute("ErrorName").Value;
-            // Save writes X and Y as invariant text, so they are read back with the invariant culture.
             wcb.X = double.Parse(xe.Attribute("X").Value, System.Globalization.CultureInfo.InvariantCulture);
             wcb.Y = double.Parse(xe.Attribute("Y").Value, System.Globalization.CultureInfo.InvariantCulture);
             wcb.Description = xe.Attribute("Description").Value;
