@@ -37,10 +37,9 @@ namespace DO.Workflows
                         Type[] ctypes = asm.GetTypes();
                         foreach (Type ctype in ctypes)
                         {
-                            // Types are keyed by short name; a second type with the same name
-                            // throws inside the try, which also drops the remaining types of that
-                            // assembly.
-                            if (ctype.IsSubclassOf(typeof(WorkflowComponentBase)) && !ctype.IsAbstract)
+                            // Types are keyed by short name; the first type found under a name
+                            // wins, and the remaining types of that assembly are still registered.
+                            if (ctype.IsSubclassOf(typeof(WorkflowComponentBase)) && !ctype.IsAbstract && !ComponentTypes.ContainsKey(ctype.Name))
                                 ComponentTypes.Add(ctype.Name, ctype);
                         }
                     }

@@ -19,12 +19,12 @@ namespace DO.Workflows
 
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
         {
-            if (destinationType == typeof(List<Guid>))
+            if (destinationType == typeof(string))
                 return true;
             return false;
         }
 
-        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
         {
             // Turns a comma-separated text into a list of Guids. Null or empty text yields an
             // empty list rather than null.
@@ -47,7 +47,7 @@ namespace DO.Workflows
         /// Turns a List&lt;Guid&gt; into comma-separated text, e.g. two Guids give "g1,g2". Any
         /// other value, including a subclass of List&lt;Guid&gt;, gives an empty string.
         /// </summary>
-        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
             StringBuilder sb = new StringBuilder();
             if (value != null && value.GetType() == typeof(List<Guid>))

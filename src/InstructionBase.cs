@@ -62,12 +62,12 @@ namespace DO.Workflows
 
         public virtual XElement Serialize()
         {
-            // Dates are written with the current culture's default format, so the XML must be
-            // parsed back under the same culture or DateTime.Parse can fail or swap day and month.
+            // Dates are written in the round-trip format "o", so they read back under any culture
+            // with their full precision and kind.
             XElement ret = new XElement("Instruction",
                 new XAttribute("ComponentID", this.ComponentID.ToString()),
                 new XAttribute("JobID", this.JobTicketID.ToString()),
-                new XAttribute("SubmitTime", this.SubmitTime.ToString()));
+                new XAttribute("SubmitTime", this.SubmitTime.ToString("o")));
             return ret;
         }
 
@@ -79,7 +79,7 @@ namespace DO.Workflows
             InstructionBase ret = (InstructionBase)Activator.CreateInstance(this.GetType());
             ret.ComponentID = new Guid(xe.Attribute("ComponentID").Value);
             ret.JobTicketID = new Guid(xe.Attribute("JobID").Value);
-            ret.SubmitTime = DateTime.Parse(xe.Attribute("SubmitTime").Value);
+            ret.SubmitTime = DateTime.Parse(xe.Attribute("SubmitTime").Value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
             return ret;
         }
 

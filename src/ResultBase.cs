@@ -59,7 +59,7 @@ namespace DO.Workflows
             XElement ret = new XElement("Output",
                 new XAttribute("ComponentID", this.ComponentID.ToString()),
                 new XAttribute("JobID", this.JobID.ToString()),
-                new XAttribute("FinishTime", this.FinishTime.HasValue ? this.FinishTime.ToString() : string.Empty));
+                new XAttribute("FinishTime", this.FinishTime.HasValue ? this.FinishTime.Value.ToString("o") : string.Empty));
             return ret;
         }
 
@@ -71,7 +71,7 @@ namespace DO.Workflows
             ret.ComponentID = new Guid(xe.Attribute("ComponentID").Value);
             ret.JobID = new Guid(xe.Attribute("JobID").Value);
             // An empty FinishTime reads back as null. A missing attribute throws.
-            ret.FinishTime = !string.IsNullOrEmpty(xe.Attribute("FinishTime").Value) ? DateTime.Parse(xe.Attribute("FinishTime").Value): new DateTime?();
+            ret.FinishTime = !string.IsNullOrEmpty(xe.Attribute("FinishTime").Value) ? DateTime.Parse(xe.Attribute("FinishTime").Value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind): new DateTime?();
             return ret;
         }
 

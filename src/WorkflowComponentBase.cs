@@ -192,7 +192,7 @@ namespace DO.Workflows
                 new XAttribute("Y", this.Y),
                 new XAttribute("Description", this.Description),
                 new XAttribute("Dependencies",
-                new DependencyConverter().ConvertFrom(this.Dependencies).ToString())
+                new DependencyConverter().ConvertTo(this.Dependencies, typeof(string)).ToString())
             );
 
             XElement instructionElement = this.Instruction.Serialize();
@@ -251,7 +251,7 @@ namespace DO.Workflows
             wcb.X = double.Parse(xe.Attribute("X").Value, System.Globalization.CultureInfo.InvariantCulture);
             wcb.Y = double.Parse(xe.Attribute("Y").Value, System.Globalization.CultureInfo.InvariantCulture);
             wcb.Description = xe.Attribute("Description").Value;
-            wcb.Dependencies = (List<Guid>)new DependencyConverter().ConvertTo(xe.Attribute("Dependencies").Value, typeof(List<Guid>));
+            wcb.Dependencies = (List<Guid>)new DependencyConverter().ConvertFrom(xe.Attribute("Dependencies").Value);
 
             XElement xee = xe.Element("Instruction");
 

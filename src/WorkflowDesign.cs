@@ -87,8 +87,8 @@ namespace DO.Workflows
                 new XAttribute("FileName", this.FileName),
                 new XAttribute("Version", this.Version.ToString()),
                 new XAttribute("Author", this.Author),
-                new XAttribute("CreatedOn", this.CreatedOn.ToString()),
-                new XAttribute("ModifiedOn", this.ModifiedOn.ToString()),
+                new XAttribute("CreatedOn", this.CreatedOn.ToString("o")),
+                new XAttribute("ModifiedOn", this.ModifiedOn.ToString("o")),
                 new XAttribute("FailureNotifyEmailAddress", this.FailureNotifyEmailAddress));
             
             //Components
@@ -148,8 +148,8 @@ namespace DO.Workflows
                         XElement fieldmapper = new XElement("FieldMapper",
                             new XAttribute("FromFieldName", fieldMapper.FromFieldName),
                             new XAttribute("ToFieldName", fieldMapper.ToFieldName),
-                            new XAttribute("FromType", fieldMapper.FromType.FullName),
-                            new XAttribute("ToType", fieldMapper.ToType.FullName),
+                            new XAttribute("FromType", fieldMapper.FromType.AssemblyQualifiedName),
+                            new XAttribute("ToType", fieldMapper.ToType.AssemblyQualifiedName),
                             new XAttribute("Code", fieldMapper.Code));
                         tocomponent.Add(fieldmapper);
                     }
@@ -198,8 +198,8 @@ namespace DO.Workflows
             workflowDesign.FileName = workflow.Attribute("FileName").Value;
             workflowDesign.Version = new Version(workflow.Attribute("Version").Value);
             workflowDesign.Author = workflow.Attribute("Author").Value;
-            workflowDesign.CreatedOn = DateTime.Parse(workflow.Attribute("CreatedOn").Value);
-            workflowDesign.ModifiedOn = DateTime.Parse(workflow.Attribute("ModifiedOn").Value);
+            workflowDesign.CreatedOn = DateTime.Parse(workflow.Attribute("CreatedOn").Value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
+            workflowDesign.ModifiedOn = DateTime.Parse(workflow.Attribute("ModifiedOn").Value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
             workflowDesign.FailureNotifyEmailAddress = workflow.Attribute("FailureNotifyEmailAddress").Value;
 
             //Components

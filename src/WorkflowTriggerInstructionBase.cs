@@ -68,22 +68,22 @@ namespace DO.Workflows
         {
             XElement ret = base.Serialize();
 
-            // Span is written with TimeSpan's invariant "c" format, so it round-trips. The
-            // DateTime values are written using the culture.
+            // Span is written with TimeSpan's invariant "c" format and the DateTime values with the
+            // round-trip format "o", so all of them round-trip under any culture.
             ret.Add(new XAttribute("IsActive", this.IsActive.ToString()),
-                    new XAttribute("ActivatedOn", this.ActivatedOn.ToString()),
+                    new XAttribute("ActivatedOn", this.ActivatedOn.ToString("o")),
                     new XAttribute("Span", this.Span.ToString()),
                     new XAttribute("TriggerType", this.TriggerType.ToString()));
             // The run times are written only when they are set. Instantiate treats a missing
             // attribute as null.
             if (this.LastRunTime.HasValue)
             {
-                XAttribute attri = new XAttribute("LastRunTime", this.LastRunTime.ToString());
+                XAttribute attri = new XAttribute("LastRunTime", this.LastRunTime.Value.ToString("o"));
                 ret.Add(attri);
             }
             if (this.NextRunTime.HasValue)
             {
-                XAttribute attri = new XAttribute("NextRunTime", this.NextRunTime.ToString());
+                XAttribute attri = new XAttribute("NextRunTime", this.NextRunTime.Value.ToString("o"));
                 ret.Add(attri);
             }
 
@@ -97,13 +97,13 @@ namespace DO.Workflows
             // Instantiate requires IsActive, ActivatedOn, Span and TriggerType to be present. A
             // missing attribute throws a NullReferenceException.
             ret.IsActive = bool.Parse(xe.Attribute("IsActive").Value);
-            ret.ActivatedOn = DateTime.Parse(xe.Attribute("ActivatedOn").Value);
+            ret.ActivatedOn = DateTime.Parse(xe.Attribute("ActivatedOn").Value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
             ret.Span = TimeSpan.Parse(xe.Attribute("Span").Value);
             ret.TriggerType = (TriggerType)Enum.Parse(typeof(TriggerType), xe.Attribute("TriggerType").Value);
             if (xe.Attribute("LastRunTime") != null)
-                ret.LastRunTime = DateTime.Parse(xe.Attribute("LastRunTime").Value);
+                ret.LastRunTime = DateTime.Parse(xe.Attribute("LastRunTime").Value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
             if (xe.Attribute("NextRunTime") != null)
-                ret.NextRunTime = DateTime.Parse(xe.Attribute("NextRunTime").Value);
+                ret.NextRunTime = DateTime.Parse(xe.Attribute("NextRunTime").Value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
 
             return ret;
         }

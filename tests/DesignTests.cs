@@ -34,7 +34,7 @@ namespace DO.Workflows.Tests
             design.Components.Add(email.ComponentID, email);
             design.SuccessConnectors.Add(start.ComponentID, new List<Guid> { email.ComponentID, timer.ComponentID });
             design.FailureConnectors.Add(email.ComponentID, new List<Guid> { timer.ComponentID });
-            CodeFieldMapper mapper = new CodeFieldMapper { FromFieldName = "JobID", ToFieldName = "Subject", FromType = typeof(Guid), ToType = typeof(string), Code = "x" };
+            CodeFieldMapper mapper = new CodeFieldMapper { FromFieldName = "JobID", ToFieldName = "Subject", FromType = typeof(Guid), ToType = typeof(MailPriority), Code = "x" };
             design.DataPipeConverters.Add(start.ComponentID, new Dictionary<Guid, List<CodeFieldMapper>> { { email.ComponentID, new List<CodeFieldMapper> { mapper } } });
             design.Vars.Add(new GlobalVariable("Folder", SimpleDataType.String, "/srv"));
             design.Vars.Add(new GlobalVariable("Port", SimpleDataType.Int, 25));
@@ -52,7 +52,7 @@ namespace DO.Workflows.Tests
             Assert.Equal(new[] { "ManualStart", "Timer", "EmailComponent" }, workflow.Element("Components").Elements("Component").Select(c => c.Attribute("Type").Value));
             Assert.Equal(new[] { "SuccessOutput", "SuccessOutput", "ErrorOutput" }, workflow.Element("Connectors").Elements().Select(c => c.Attribute("FromPortType").Value));
             XElement mapper = workflow.Element("FieldMappers").Element("FromComponent").Element("ToComponent").Element("FieldMapper");
-            Assert.Equal("System.Guid", mapper.Attribute("FromType").Value);
+            Assert.Equal(typeof(Guid).AssemblyQualifiedName, mapper.Attribute("FromType").Value);
             Assert.Equal(new[] { "Int" }, workflow.Element("Variables").Elements().Where(v => v.Attribute("Name").Value == "Port").Select(v => v.Attribute("DataType").Value));
         }
 
@@ -74,6 +74,7 @@ namespace DO.Workflows.Tests
             Assert.Equal(new[] { timer.ComponentID }, loaded.FailureConnectors[email.ComponentID]);
             CodeFieldMapper mapper = loaded.DataPipeConverters[start.ComponentID][email.ComponentID].Single();
             Assert.Equal(typeof(Guid), mapper.FromType);
+            Assert.Equal(typeof(MailPriority), mapper.ToType);
             Assert.Equal(email.ComponentID, mapper.ToComponentID);
             Assert.Equal(new[] { "Folder", "Port" }, loaded.Vars.Select(v => v.VarName));
             Assert.Equal("25", loaded.Vars[1].VarValue);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Net.Mail;
 using System.Xml.Linq;
@@ -164,16 +165,17 @@ namespace DO.Workflows.Tests
         [Fact]
         public void DependencyListConvertsToTextAndBack()
         {
-            DependencyConverter converter = new DependencyConverter();
+            TypeConverter converter = TypeDescriptor.GetProperties(typeof(Timer))["Dependencies"].Converter;
             Guid first = Guid.NewGuid();
             Guid second = Guid.NewGuid();
 
-            string text = (string)converter.ConvertFrom(new List<Guid> { first, second });
+            Assert.True(converter.CanConvertFrom(typeof(string)) && converter.CanConvertTo(typeof(string)));
+            string text = (string)converter.ConvertTo(new List<Guid> { first, second }, typeof(string));
 
             Assert.Equal(first + "," + second, text);
-            Assert.Equal(new[] { first, second }, (List<Guid>)converter.ConvertTo(text, typeof(List<Guid>)));
-            Assert.Empty((List<Guid>)converter.ConvertTo(string.Empty, typeof(List<Guid>)));
-            Assert.Throws<FormatException>(() => converter.ConvertTo("g1,g2", typeof(List<Guid>)));
+            Assert.Equal(new[] { first, second }, (List<Guid>)converter.ConvertFrom(text));
+            Assert.Empty((List<Guid>)converter.ConvertFrom(string.Empty));
+            Assert.Throws<FormatException>(() => converter.ConvertFrom("g1,g2"));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using Xunit;
 
@@ -64,17 +65,31 @@ namespace DO.Workflows.Tests
         [Fact]
         public void TriggerSettingsWriteRunTimesOnlyWhenSet()
         {
-            DateTime lastRun = new DateTime(2026, 3, 4, 5, 6, 7);
+            DateTime lastRun = new DateTime(2026, 3, 4, 5, 6, 7, 890);
             TimerInstruction instruction = new TimerInstruction { IsActive = true, Span = TimeSpan.FromMinutes(90), TriggerType = TriggerType.Timer, LastRunTime = lastRun };
 
-            XElement xe = instruction.Serialize();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            XElement xe;
+            TimerInstruction loaded;
+            try
+            {
+                // Written on one machine's culture and read back on another's.
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                xe = instruction.Serialize();
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                loaded = (TimerInstruction)new TimerInstruction().Instantiate(xe);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             Assert.Null(xe.Attribute("NextRunTime"));
-            TimerInstruction loaded = (TimerInstruction)new TimerInstruction().Instantiate(xe);
 
             Assert.True(loaded.IsActive);
             Assert.Equal(TimeSpan.FromMinutes(90), loaded.Span);
             Assert.Equal(TriggerType.Timer, loaded.TriggerType);
             Assert.Equal(lastRun, loaded.LastRunTime);
+            Assert.Equal(instruction.SubmitTime, loaded.SubmitTime);
             Assert.Null(loaded.NextRunTime);
             Assert.Equal(instruction.ComponentID, loaded.ComponentID);
         }
