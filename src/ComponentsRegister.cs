@@ -18,15 +18,15 @@ namespace DO.Workflows
             componentTypes = new Dictionary<string, Type>();
             // Component assemblies are searched for from the folder holding the base component's
             // assembly.
-            string uLoc = typeof(WorkflowComponentBase).Assembly.Location;
-            DirectoryInfo uDI = new DirectoryInfo(Path.GetDirectoryName(uLoc));
+            string assemblyLocation = typeof(WorkflowComponentBase).Assembly.Location;
+            DirectoryInfo directory = new DirectoryInfo(Path.GetDirectoryName(assemblyLocation));
             // walk up to the "assembly" directory
-            while (uDI.Name.ToLower() != "assembly" && uDI.Parent != null) { uDI = uDI.Parent; } 
+            while (directory.Name.ToLower() != "assembly" && directory.Parent != null) { directory = directory.Parent; } 
             // If no ancestor folder is named "assembly", nothing is scanned and the dictionary
             // stays empty.
-            if (uDI.Name.ToLower() == "assembly")
+            if (directory.Name.ToLower() == "assembly")
             {
-                FileInfo[] files = uDI.GetFiles("*.dll", SearchOption.AllDirectories);
+                FileInfo[] files = directory.GetFiles("*.dll", SearchOption.AllDirectories);
                 foreach (FileInfo fi in files)
                 {
                     // Files that cannot load or whose types cannot be listed are passed over so

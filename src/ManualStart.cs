@@ -72,14 +72,14 @@ namespace DO.Workflows
             // run consumes the activation and still returns null.
             instruction.IsActive = false;
 
-            DateTime utcNow = DateTime.Now;
+            DateTime now = DateTime.Now;
             ManualStartInstruction manualInstruction = (ManualStartInstruction)instruction;
             // Uses the same spacing rule as the timer: the start is refused, with null, until Span
             // has passed since LastRunTime.
-            if (manualInstruction.LastRunTime == null || manualInstruction.LastRunTime.Value.Add(manualInstruction.Span) <= utcNow)
+            if (manualInstruction.LastRunTime == null || manualInstruction.LastRunTime.Value.Add(manualInstruction.Span) <= now)
             {
-                instruction.LastRunTime = utcNow;
-                instruction.NextRunTime = utcNow + instruction.Span;
+                instruction.LastRunTime = now;
+                instruction.NextRunTime = now + instruction.Span;
                 ManualStartOutput output = new Workflows.ManualStartOutput()
                 {
                     ComponentID = this.ComponentID,

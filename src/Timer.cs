@@ -82,17 +82,17 @@ namespace DO.Workflows
             if (instruction == null || instruction.GetType() != typeof(Workflows.TimerInstruction))
                 throw new Exception("Invalid instruction for timer");
 
-            // Despite its name, this holds local time, which is also what CanRun compares against.
-            DateTime utcNow = DateTime.Now;
+            // This holds local time, which is also what CanRun compares against.
+            DateTime now = DateTime.Now;
             TimerInstruction timerInstruction = (TimerInstruction)instruction;
             // Uses <=, so a run due at exactly that moment fires here, whereas CanRun needs a
             // strictly later time. If the trigger is not due, null is returned instead of an empty
             // array.
-            if (timerInstruction.LastRunTime == null || timerInstruction.LastRunTime.Value.Add(timerInstruction.Span) <= utcNow)
+            if (timerInstruction.LastRunTime == null || timerInstruction.LastRunTime.Value.Add(timerInstruction.Span) <= now)
             {
                 // Written through the ref parameter, so the caller sees the updated times.
-                instruction.LastRunTime = utcNow;
-                instruction.NextRunTime = utcNow + instruction.Span;
+                instruction.LastRunTime = now;
+                instruction.NextRunTime = now + instruction.Span;
                 TimerOutput output = new Workflows.TimerOutput()
                 {
                     ComponentID = this.ComponentID,

@@ -157,8 +157,8 @@ namespace DO.Workflows
                 if (!pi.CanRead || !pi.CanWrite)
                     continue;
 
-                object val1 = pi.GetValue(this, null);
-                pi.SetValue(clone, val1, null);
+                object value = pi.GetValue(this, null);
+                pi.SetValue(clone, value, null);
             }
 
             // Set last so the clone does not keep the ComponentID copied in the loop; two
@@ -213,30 +213,30 @@ namespace DO.Workflows
         /// </summary>
         public virtual WorkflowComponentBase Instantiate(XElement xe)
         {
-            string WorkflowComponentBaseType = null;
+            string componentTypeName = null;
 
             foreach (XAttribute att in xe.Attributes())
             {
                 if (att.Name == "Type")
                 {
-                    WorkflowComponentBaseType = att.Value;
+                    componentTypeName = att.Value;
                 }
             }
 
-            if (string.IsNullOrEmpty(WorkflowComponentBaseType))
+            if (string.IsNullOrEmpty(componentTypeName))
                 throw new Exception("Unable to find type attribute");
 
             // Keeps only the text after the last dot, so a value such as "A.EmailComponent"
             // becomes "EmailComponent", matching the short names Save writes with GetType().Name.
-            if (WorkflowComponentBaseType.LastIndexOf(".") > 0)
-                WorkflowComponentBaseType = WorkflowComponentBaseType.Substring(WorkflowComponentBaseType.LastIndexOf(".") + 1);
+            if (componentTypeName.LastIndexOf(".") > 0)
+                componentTypeName = componentTypeName.Substring(componentTypeName.LastIndexOf(".") + 1);
 
             // The short type name must be registered in ComponentsRegister.ComponentTypes, or
             // loading fails with an exception.
-            if (ComponentsRegister.ComponentTypes == null || !ComponentsRegister.ComponentTypes.ContainsKey(WorkflowComponentBaseType))
-                throw new Exception("Unable to handle this component " + WorkflowComponentBaseType);
+            if (ComponentsRegister.ComponentTypes == null || !ComponentsRegister.ComponentTypes.ContainsKey(componentTypeName))
+                throw new Exception("Unable to handle this component " + componentTypeName);
 
-            Type type = ComponentsRegister.ComponentTypes[WorkflowComponentBaseType];
+            Type type = ComponentsRegister.ComponentTypes[componentTypeName];
 
             WorkflowComponentBase wcb = (WorkflowComponentBase)Activator.CreateInstance(type);
             wcb.ComponentID = new Guid(xe.Attribute("ComponentID").Value);
@@ -253,15 +253,15 @@ namespace DO.Workflows
             wcb.Description = xe.Attribute("Description").Value;
             wcb.Dependencies = (List<Guid>)new DependencyConverter().ConvertFrom(xe.Attribute("Dependencies").Value);
 
-            XElement xee = xe.Element("Instruction");
+            XElement instructionElement = xe.Element("Instruction");
 
             // The parser comes from this instance's own Instruction, which must be of the same
             // type as the loaded element's, or the cast in the setter throws.
-            wcb.Instruction = this.Instruction.Instantiate(xee);
+            wcb.Instruction = this.Instruction.Instantiate(instructionElement);
 
-            XElement xe2 = xe.Element("Output");
+            XElement outputElement = xe.Element("Output");
 
-            wcb.Output = this.Output.Instantiate(xe2);
+            wcb.Output = this.Output.Instantiate(outputElement);
 
             return wcb;
         }
