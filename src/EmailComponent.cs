@@ -24,7 +24,7 @@ namespace DO.Workflows
             _Instruction = new EmailInstruction(ComponentID, Guid.NewGuid(), false, String.Empty, String.Empty, String.Empty, String.Empty, String.Empty, true, String.Empty, String.Empty, true, 25, new List<string>(), String.Empty, System.Net.Mail.MailPriority.Normal, new Dictionary<string, string>());
             _Output = new EmailOutput(ComponentID, Guid.NewGuid());
         }
-        public override DO.Workflows.InstructionBase Instruction
+        public override InstructionBase Instruction
         {
             get
             {

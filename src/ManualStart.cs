@@ -65,7 +65,7 @@ namespace DO.Workflows
 
         public override ResultBase[] ProcessTrigger(ref WorkflowTriggerInstructionBase instruction)
         {
-            if (instruction == null || instruction.GetType() != typeof(Workflows.ManualStartInstruction))
+            if (instruction == null || instruction.GetType() != typeof(ManualStartInstruction))
                 throw new Exception("Invalid instruction for timer");
 
             // IsActive is cleared before the time check, so a call made within Span of the last
@@ -80,7 +80,7 @@ namespace DO.Workflows
             {
                 instruction.LastRunTime = now;
                 instruction.NextRunTime = now + instruction.Span;
-                ManualStartOutput output = new Workflows.ManualStartOutput()
+                ManualStartOutput output = new ManualStartOutput()
                 {
                     ComponentID = this.ComponentID,
                     FinishTime = DateTime.Now,

@@ -51,8 +51,7 @@ namespace DO.Workflows
         /// </summary>
         public override bool CanRun()
         {
-            bool status = _Instruction.IsActive;
-            if (!status)
+            if (!_Instruction.IsActive)
                 return false;
 
             if (_Instruction.LastRunTime != null)
@@ -79,7 +78,7 @@ namespace DO.Workflows
         {
             // The check requires the exact type, so subclasses of TimerInstruction are rejected
             // too.
-            if (instruction == null || instruction.GetType() != typeof(Workflows.TimerInstruction))
+            if (instruction == null || instruction.GetType() != typeof(TimerInstruction))
                 throw new Exception("Invalid instruction for timer");
 
             // This holds local time, which is also what CanRun compares against.
@@ -93,7 +92,7 @@ namespace DO.Workflows
                 // Written through the ref parameter, so the caller sees the updated times.
                 instruction.LastRunTime = now;
                 instruction.NextRunTime = now + instruction.Span;
-                TimerOutput output = new Workflows.TimerOutput()
+                TimerOutput output = new TimerOutput()
                 {
                     ComponentID = this.ComponentID,
                     FinishTime = DateTime.Now,

@@ -242,9 +242,7 @@ namespace DO.Workflows
                 {
                     if (workflowDesign.SuccessConnectors.ContainsKey(fromComID))
                     {
-                        List<Guid> neighbours = workflowDesign.SuccessConnectors[fromComID];
-                        neighbours.Add(toComID);
-                        workflowDesign.SuccessConnectors[fromComID] = neighbours;
+                        workflowDesign.SuccessConnectors[fromComID].Add(toComID);
                     }
                     else
                     {
@@ -257,9 +255,7 @@ namespace DO.Workflows
                 {
                     if (workflowDesign.FailureConnectors.ContainsKey(fromComID))
                     {
-                        List<Guid> neighbours = workflowDesign.FailureConnectors[fromComID];
-                        neighbours.Add(toComID);
-                        workflowDesign.FailureConnectors[fromComID] = neighbours;
+                        workflowDesign.FailureConnectors[fromComID].Add(toComID);
                     }
                     else
                     {

@@ -78,13 +78,11 @@ namespace DO.Workflows
             // attribute as null.
             if (this.LastRunTime.HasValue)
             {
-                XAttribute attri = new XAttribute("LastRunTime", this.LastRunTime.Value.ToString("o"));
-                ret.Add(attri);
+                ret.Add(new XAttribute("LastRunTime", this.LastRunTime.Value.ToString("o")));
             }
             if (this.NextRunTime.HasValue)
             {
-                XAttribute attri = new XAttribute("NextRunTime", this.NextRunTime.Value.ToString("o"));
-                ret.Add(attri);
+                ret.Add(new XAttribute("NextRunTime", this.NextRunTime.Value.ToString("o")));
             }
 
             return ret;
