@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace DO.Workflows
 {
-    #region ComponentRegistrar
+    #region ComponentsRegister
     public static class ComponentsRegister
     {
         /// <summary>

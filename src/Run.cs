@@ -6,7 +6,7 @@ using Common;
 
 namespace DO.Workflows
 {
-    #region WorkflowRun
+    #region Run
     [DataContract]
     public class Run
     {

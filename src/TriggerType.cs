@@ -1,6 +1,6 @@
 namespace DO.Workflows
 {
-    #region ITrigger
+    #region TriggerType
     /// <summary>
     /// How a workflow run is started: by hand, on a timer, or by a file event.
     /// </summary>

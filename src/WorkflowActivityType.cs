@@ -1,6 +1,6 @@
 namespace DO.Workflows
 {
-    #region Interface IWorklowShape
+    #region WorkflowActivityType
     /// <summary>
     /// The kind of shape placed in a workflow design.
     /// </summary>

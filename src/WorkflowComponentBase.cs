@@ -267,7 +267,7 @@ namespace DO.Workflows
         }
         #endregion
 
-        #region IComparable<WorkflowComponentsBase> Members
+        #region IComparable<WorkflowComponentBase> Members
         /// <summary>
         /// Ordinal by ComponentName using the current culture; a null name on this instance throws.
         /// </summary>
