@@ -201,14 +201,14 @@ namespace DO.Workflows
             // treats a missing element as an empty list.
             if (Attachments != null && Attachments.Count > 0)
             {
-                XElement xelementAtts = new XElement("Attachments");
+                XElement attachmentsElement = new XElement("Attachments");
 
-                xe.Add(xelementAtts);
+                xe.Add(attachmentsElement);
 
                 foreach (string str in Attachments)
                 {
                     XElement attachmentElement = new XElement("Attachment", new XAttribute("FilePath", str));
-                    xelementAtts.Add(attachmentElement);
+                    attachmentsElement.Add(attachmentElement);
                 }
             }
             #endregion
@@ -216,15 +216,15 @@ namespace DO.Workflows
             #region BodyPlaceHolders
             if (BodyPlaceHolders != null && BodyPlaceHolders.Count > 0)
             {
-                XElement xeBP = new XElement("PlaceHolders");
-                xe.Add(xeBP);
+                XElement placeHoldersElement = new XElement("PlaceHolders");
+                xe.Add(placeHoldersElement);
 
                 // Dictionary keys are unique, so each name appears once; Instantiate relies on
                 // this because Dictionary.Add throws on a duplicate name.
                 foreach(string key in BodyPlaceHolders.Keys)
                 {
-                    XElement xeBP1 = new XElement("PlaceHolder", new XAttribute("Name", key), new XAttribute("Value", BodyPlaceHolders[key]));
-                    xeBP.Add(xeBP1);
+                    XElement placeHolderElement = new XElement("PlaceHolder", new XAttribute("Name", key), new XAttribute("Value", BodyPlaceHolders[key]));
+                    placeHoldersElement.Add(placeHolderElement);
                 }
             }
             #endregion
